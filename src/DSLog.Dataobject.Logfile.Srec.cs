@@ -241,7 +241,7 @@ namespace torneTec.EIF.Tools
 
             // Lines not starting with 'S' are skipped until a record line or the end is found.
             SrecLine[] slr = new SrecLine[] { new SrecLine() };
-            int[] addressDigits = new int[] { 2, 2, 3, 4, 4, 2, 4, 4, 3, 2 };
+            int[] addressDigits = new int[] { 2, 2, 3, 4, 4, 2, 3, 4, 3, 2 };
 
             // Parse the srec line into the structure...
             slr[0].RecordType = System.UInt32.Parse(line.Substring(1, 1), System.Globalization.NumberStyles.HexNumber);
