@@ -1,7 +1,8 @@
 namespace EIFMGR.Tool
 {
     /// <summary>
-    /// Holds the tool-wide settings that the SREC export reads.
+    /// Stand-in for the host tool's program class: holds only the tool-wide SREC line data size
+    /// that the export reads.
     /// </summary>
     public static class Program
     {
