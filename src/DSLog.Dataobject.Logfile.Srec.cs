@@ -56,143 +56,149 @@ namespace torneTec.EIF.Tools
             int taskId = progress.GetProgressHandle("Importer.Srec", 0);
             progress.AddMessage(taskId, 0, "torneTec.EIF.Tools.Srec.Import.Progress", "Importing SREC content ...");
 
-            // While read
-            do
+            // The handle is released even when a malformed line makes the read throw.
+            try
             {
-                switch (slrs[0].RecordType)
+                // While read
+                do
                 {
-                    case 0: // Header record...
+                    switch (slrs[0].RecordType)
+                    {
+                        case 0: // Header record...
 
-                        if (0 != slrs[0].Data.Length)
-                        {
-                            string name = string.Empty;
-                            string ver1 = "x";
-                            string ver2 = "x";
-
-                            // The header data is split as up to 20 name characters, then two
-                            // 2-character version parts at offsets 20 and 22. A missing part stays
-                            // "x", so a short header gives a version of "x.x".
-                            if (20 <= slrs[0].Data.Length)
+                            if (0 != slrs[0].Data.Length)
                             {
-                                name = new string(slrs[0].Data, 0, 20);
+                                string name = string.Empty;
+                                string ver1 = "x";
+                                string ver2 = "x";
+
+                                // The header data is split as up to 20 name characters, then two
+                                // 2-character version parts at offsets 20 and 22. A missing part stays
+                                // "x", so a short header gives a version of "x.x".
+                                if (20 <= slrs[0].Data.Length)
+                                {
+                                    name = new string(slrs[0].Data, 0, 20);
+                                }
+                                else
+                                {
+                                    name = new string(slrs[0].Data, 0, slrs[0].Data.Length);
+                                }
+
+                                if (22 <= slrs[0].Data.Length)
+                                {
+                                    ver1 = new string(slrs[0].Data, 20, 2);
+                                }
+
+                                if (24 <= slrs[0].Data.Length)
+                                {
+                                    ver2 = new string(slrs[0].Data, 22, 2);
+                                }
+
+                                if (null != parameter)
+                                {
+                                    parameter.SetParam<string>(handle, "name", name, flags);
+                                    parameter.SetParam<string>(handle, "name.s19", name, flags);
+                                    parameter.SetParam<string>(handle, "version", ver1 + "." + ver2, flags);
+                                    parameter.SetParam<string>(handle, "version.s19", ver1 + "." + ver2, flags);
+                                }
+                            }
+
+                            break;
+                        case 1: // Section record...
+                        case 2:
+                        case 3:
+
+                            // If address is continous...
+                            if (sectionEndAddress == slrs[0].Address)
+                            {
+                                sectionBytes.AddRange(ConvertCharToByteIEnumerable(slrs[0].Data));
+
+                                // Update the section end address...
+                                sectionEndAddress = sectionStartAddress + (uint)sectionBytes.Count;
                             }
                             else
                             {
-                                name = new string(slrs[0].Data, 0, slrs[0].Data.Length);
-                            }
 
-                            if (22 <= slrs[0].Data.Length)
-                            {
-                                ver1 = new string(slrs[0].Data, 20, 2);
-                            }
-
-                            if (24 <= slrs[0].Data.Length)
-                            {
-                                ver2 = new string(slrs[0].Data, 22, 2);
-                            }
-
-                            if (null != parameter)
-                            {
-                                parameter.SetParam<string>(handle, "name", name, flags);
-                                parameter.SetParam<string>(handle, "name.s19", name, flags);
-                                parameter.SetParam<string>(handle, "version", ver1 + "." + ver2, flags);
-                                parameter.SetParam<string>(handle, "version.s19", ver1 + "." + ver2, flags);
-                            }
-                        }
-
-                        break;
-                    case 1: // Section record...
-                    case 2:
-                    case 3:
-
-                        // If address is continous...
-                        if (sectionEndAddress == slrs[0].Address)
-                        {
-                            sectionBytes.AddRange(ConvertCharToByteIEnumerable(slrs[0].Data));
-
-                            // Update the section end address...
-                            sectionEndAddress = sectionStartAddress + (uint)sectionBytes.Count;
-                        }
-                        else
-                        {
-
-                            // The finished section is flushed before it is replaced, so the memory
-                            // and segment entries follow the order in which the sections appear in
-                            // the file.
-                            if (0 < sectionBytes.Count)
-                            {
-                                if (null != memory)
+                                // The finished section is flushed before it is replaced, so the memory
+                                // and segment entries follow the order in which the sections appear in
+                                // the file.
+                                if (0 < sectionBytes.Count)
                                 {
-                                    memory.Add(sectionStartAddress, sectionBytes, flags);
-
-                                    if (null != segment)
+                                    if (null != memory)
                                     {
-                                        // With memory present the start address is passed as the
-                                        // last argument; without memory that argument is null.
-                                        segment.Add(segmentName, sectionStartAddress.ToString(), sectionBytes.Count.ToString(), flags, 0, sectionStartAddress.ToString());
+                                        memory.Add(sectionStartAddress, sectionBytes, flags);
+
+                                        if (null != segment)
+                                        {
+                                            // With memory present the start address is passed as the
+                                            // last argument; without memory that argument is null.
+                                            segment.Add(segmentName, sectionStartAddress.ToString(), sectionBytes.Count.ToString(), flags, 0, sectionStartAddress.ToString());
+                                        }
                                     }
-                                }
-                                else if (null != segment)
-                                {
-                                    segment.Add(segmentName, sectionStartAddress.ToString(), sectionBytes.Count.ToString(), flags, 0, null);
+                                    else if (null != segment)
+                                    {
+                                        segment.Add(segmentName, sectionStartAddress.ToString(), sectionBytes.Count.ToString(), flags, 0, null);
+                                    }
+
                                 }
 
+                                // Initialize new section with current SREC data...
+                                sectionBytes = ConvertCharToByteIEnumerable(slrs[0].Data).ToList();
+                                sectionStartAddress = slrs[0].Address;
+
+                                // Update the section end address...
+                                sectionEndAddress = sectionStartAddress + (uint)sectionBytes.Count;
                             }
 
-                            // Initialize new section with current SREC data...
-                            sectionBytes = ConvertCharToByteIEnumerable(slrs[0].Data).ToList();
-                            sectionStartAddress = slrs[0].Address;
+                            break;
+                        case 7: // Parse symbole...
+                        case 8:
+                        case 9:
+                            Container symbolFlags = null;
 
-                            // Update the section end address...
-                            sectionEndAddress = sectionStartAddress + (uint)sectionBytes.Count;
-                        }
+                            if (null != symbol)
+                            {
+                                // The symbol flags are a copy of the global flags with the symbol
+                                // flags added, so the caller's flags are left as they were.
+                                symbolFlags = flags.Clone().Add(flags.Get<torneTec.EIF.Dataobject.Definitions.Symbol.Flags>());
+                                // A termination record's address is stored as the "_start" symbol; if
+                                // several appear, each one is added again under the same name.
+                                symbol.Add("_start", slrs[0].Address.ToString(), "0", symbolFlags);
+                            }
 
-                        break;
-                    case 7: // Parse symbole...
-                    case 8:
-                    case 9:
-                        Container symbolFlags = null;
-
-                        if (null != symbol)
-                        {
-                            // The symbol flags are a copy of the global flags with the symbol
-                            // flags added, so the caller's flags are left as they were.
-                            symbolFlags = flags.Clone().Add(flags.Get<torneTec.EIF.Dataobject.Definitions.Symbol.Flags>());
-                            // A termination record's address is stored as the "_start" symbol; if
-                            // several appear, each one is added again under the same name.
-                            symbol.Add("_start", slrs[0].Address.ToString(), "0", symbolFlags);
-                        }
-
-                        break;
-                    default: // No more useful records...
-                        break;
-                }
-
-                // Read next line.
-                slrs = GetNextSrecLine(stream);
-
-            } while (null != slrs);
-
-            // Add rest of sections if exists...
-            if (0 < sectionBytes.Count)
-            {
-                if (null != memory)
-                {
-                    memory.Add(sectionStartAddress, sectionBytes, flags);
-
-                    if (null != segment)
-                    {
-                        segment.Add(segmentName, sectionStartAddress.ToString(), sectionBytes.Count.ToString(), flags, 0, sectionStartAddress.ToString());
+                            break;
+                        default: // No more useful records...
+                            break;
                     }
-                }
-                else if (null != segment)
+
+                    // Read next line.
+                    slrs = GetNextSrecLine(stream);
+
+                } while (null != slrs);
+
+                // Add rest of sections if exists...
+                if (0 < sectionBytes.Count)
                 {
-                    segment.Add(segmentName, sectionStartAddress.ToString(), sectionBytes.Count.ToString(), flags, 0, null);
+                    if (null != memory)
+                    {
+                        memory.Add(sectionStartAddress, sectionBytes, flags);
+
+                        if (null != segment)
+                        {
+                            segment.Add(segmentName, sectionStartAddress.ToString(), sectionBytes.Count.ToString(), flags, 0, sectionStartAddress.ToString());
+                        }
+                    }
+                    else if (null != segment)
+                    {
+                        segment.Add(segmentName, sectionStartAddress.ToString(), sectionBytes.Count.ToString(), flags, 0, null);
+                    }
+
                 }
-
             }
-
-            progress.ReleaseProgressHandle(taskId);
+            finally
+            {
+                progress.ReleaseProgressHandle(taskId);
+            }
 
             return true;
         }
