@@ -315,46 +315,45 @@ namespace torneTec.EIF.Tools
         public static bool Export(System.IO.StreamWriter stream, ulong address, IList<byte> content, uint srecLineDataSize)
         {
             uint numberOfBytes = (uint)content.Count;
-            ulong address_x = address;
 
             uint srecCount = 0x00000000;
             // A positive global line size overrides the caller's argument; zero keeps the caller's
             // value.
-            uint m_SrecLineDataSize = EIFMGR.Tool.Program.GetSrecLineDataSize();
-			if (m_SrecLineDataSize > 0)
-			{
-                srecLineDataSize = m_SrecLineDataSize;
-			}                
+            uint toolSrecLineDataSize = EIFMGR.Tool.Program.GetSrecLineDataSize();
+            if (toolSrecLineDataSize > 0)
+            {
+                srecLineDataSize = toolSrecLineDataSize;
+            }
 
             // Append S-records until input data empty.
             while (srecCount < numberOfBytes)
             {
                 byte cnt = 4;
-                uint x = srecLineDataSize;
+                uint lineDataSize = srecLineDataSize;
 
                 // The last line holds only the remaining bytes, for example 40 bytes at 16 per
                 // line give 16, 16 and 8.
                 if ((srecCount + srecLineDataSize) > numberOfBytes)
                 {
-                    x = numberOfBytes - srecCount;
+                    lineDataSize = numberOfBytes - srecCount;
                 }
 
                 // The count byte is 4 address bytes plus the data plus 1 checksum byte, so 16 data
                 // bytes give 0x15. The byte cast wraps when the line size is above 250.
-                cnt = (byte)(cnt + (byte)(x + 1));
+                cnt = (byte)(cnt + lineDataSize + 1);
 
                 System.Collections.Generic.List<byte> lineData = new System.Collections.Generic.List<byte>();
 
                 lineData.Add(cnt);
                 // Only the low 32 bits of the address are written, most significant byte first, as
                 // S3 requires.
-                lineData.Add((byte)((address_x & 0xFF000000) >> 24));
-                lineData.Add((byte)((address_x & 0x00FF0000) >> 16));
-                lineData.Add((byte)((address_x & 0x0000FF00) >> 8));
-                lineData.Add((byte)((address_x & 0x000000FF)));
+                lineData.Add((byte)((address & 0xFF000000) >> 24));
+                lineData.Add((byte)((address & 0x00FF0000) >> 16));
+                lineData.Add((byte)((address & 0x0000FF00) >> 8));
+                lineData.Add((byte)(address & 0x000000FF));
 
                 // Append data...
-                for (uint i = srecCount + x, j = srecCount; j < i; j++)
+                for (uint i = srecCount + lineDataSize, j = srecCount; j < i; j++)
                 {
                     lineData.Add(content[(int)j]);
                 }
@@ -364,8 +363,8 @@ namespace torneTec.EIF.Tools
 
                 stream.WriteLine(CreateSrecLine(lineData));
 
-                address_x += x;
-                srecCount += x;
+                address += lineDataSize;
+                srecCount += lineDataSize;
             }
 
             return true;
