@@ -247,25 +247,25 @@ namespace torneTec.EIF.Tools
 
             // Lines not starting with 'S' are skipped until a record line or the end is found.
             SrecLine[] slr = new SrecLine[] { new SrecLine() };
-            int[] addressDigits = new int[] { 2, 2, 3, 4, 4, 2, 3, 4, 3, 2 };
+            int[] addressSizes = new int[] { 2, 2, 3, 4, 4, 2, 3, 4, 3, 2 };
 
             // Parse the srec line into the structure...
             slr[0].RecordType = System.UInt32.Parse(line.Substring(1, 1), System.Globalization.NumberStyles.HexNumber);
             slr[0].ByteCount = System.UInt32.Parse(line.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
 
-            // resolve address digits by S-record type...
-            int addressDigit = addressDigits[slr[0].RecordType];
+            // resolve address size by S-record type...
+            int addressSize = addressSizes[slr[0].RecordType];
 
             // Address width in bytes comes from the record type: S1 and S9 use 2, S2 and S8 use 3,
             // S3 and S7 use 4. For example, "S3" with count 0x15 has a 4-byte address, so the data
             // length is 0x15 - 4 - 1 = 16 bytes.
-            slr[0].Address = System.UInt32.Parse(line.Substring(4, addressDigit * 2), System.Globalization.NumberStyles.HexNumber);
+            slr[0].Address = System.UInt32.Parse(line.Substring(4, addressSize * 2), System.Globalization.NumberStyles.HexNumber);
 
             // allocate data array...
-            slr[0].Data = new char[slr[0].ByteCount - addressDigit - 1];
+            slr[0].Data = new char[slr[0].ByteCount - addressSize - 1];
 
             // read data...
-            int offset = 4 + addressDigit * 2;
+            int offset = 4 + addressSize * 2;
             for (int i = 0; i < slr[0].Data.Length; i++)
             {
                 // Each pair of hex digits is stored as a char holding one byte value (0..255), so
