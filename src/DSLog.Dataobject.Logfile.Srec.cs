@@ -30,14 +30,14 @@ namespace torneTec.EIF.Tools
         public static bool Import(Container handle, System.IO.StreamReader stream, string segmentName, Container flags)
         {
             SrecLine[] slrs = null;
-            System.Collections.Generic.List<byte> sectionBytes = new System.Collections.Generic.List<byte>();
+            List<byte> sectionBytes = new List<byte>();
             uint sectionStartAddress = 0x0;
             uint sectionEndAddress = 0x0;
 
             ISegment segment = handle.Get<ISegment>();
             IMemory memory = handle.Get<IMemory>();
-            ISymbol symbol = handle.Get<torneTec.EIF.Dataobject.Definitions.Symbol.ISymbol>();
-            IParameter parameter = handle.Get<torneTec.EIF.Dataobject.Definitions.Parameter.IParameter>();
+            ISymbol symbol = handle.Get<ISymbol>();
+            IParameter parameter = handle.Get<IParameter>();
             IFMessagesProgress progress = handle.Get<IFMessagesProgress>() ?? new IFMessagesProgressDefault();
 
             if (null == stream)
@@ -160,7 +160,7 @@ namespace torneTec.EIF.Tools
                             {
                                 // The symbol flags are a copy of the global flags with the symbol
                                 // flags added, so the caller's flags are left as they were.
-                                symbolFlags = flags.Clone().Add(flags.Get<torneTec.EIF.Dataobject.Definitions.Symbol.Flags>());
+                                symbolFlags = flags.Clone().Add(flags.Get<Flags>());
                                 // A termination record's address is stored as the "_start" symbol; if
                                 // several appear, each one is added again under the same name.
                                 symbol.Add("_start", slrs[0].Address.ToString(), "0", symbolFlags);
@@ -342,7 +342,7 @@ namespace torneTec.EIF.Tools
                 // bytes give 0x15. The byte cast wraps when the line size is above 250.
                 cnt = (byte)(cnt + lineDataSize + 1);
 
-                System.Collections.Generic.List<byte> lineData = new System.Collections.Generic.List<byte>();
+                List<byte> lineData = new List<byte>();
 
                 lineData.Add(cnt);
                 // Only the low 32 bits of the address are written, most significant byte first, as
@@ -370,7 +370,7 @@ namespace torneTec.EIF.Tools
             return true;
         }
 
-        private static byte ComputeChecksum(System.Collections.Generic.List<byte> lineData)
+        private static byte ComputeChecksum(List<byte> lineData)
         {
             byte sum = 0x00;
 
